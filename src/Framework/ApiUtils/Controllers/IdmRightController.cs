@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using GALREVAN.Framework.ApiUtils.Controllers;
-using GALREVAN.Framework.ApiUtils.Handler;
 using GALREVAN.Framework.Common.Constants;
 using GALREVAN.Identity.Business;
 using GALREVAN.Identity.Business.Services;

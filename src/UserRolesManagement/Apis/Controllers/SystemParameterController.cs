@@ -7,7 +7,6 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using GALREVAN.Framework.ApiUtils;
 using GALREVAN.Framework.ApiUtils.Controllers;
-using GALREVAN.Framework.ApiUtils.Filters;
 using GALREVAN.Framework.Common;
 using GALREVAN.Framework.Common.Responses;
 using GALREVAN.Identity.Business;
