@@ -3,6 +3,9 @@ namespace Security.Tests
     using System.Net;
     using System.Net.Http.Headers;
     using System.Net.Http.Json;
+    using GALREVAN.Framework.Common.Constants;
+    using GALREVAN.Framework.Common.Responses;
+    using GALREVAN.Identity.Business;
     using Microsoft.AspNetCore.Hosting;
     using Microsoft.AspNetCore.Mvc.Testing;
     using Microsoft.Extensions.Configuration;
@@ -28,6 +31,19 @@ namespace Security.Tests
             client.DefaultRequestHeaders.Authorization =
                 new AuthenticationHeaderValue("Bearer", TokenIssuer.Issue(key, UserId, AppId, codes));
             return client;
+        }
+
+        /// <summary>A client whose token carries every permission code.</summary>
+        public HttpClient Admin()
+            => Client(typeof(PermissionCode).GetFields().Concat(typeof(FunctionCode).GetFields()).Select(x => (int)x.GetValue(null)).Append(1).ToArray());
+
+        /// <summary>A user of the caller's application, made through the program's own handler.</summary>
+        public async Task<Guid> CreateUserAsync(string userName, params Guid[] roleIds)
+        {
+            using var scope = Services.CreateScope();
+            var response = await scope.ServiceProvider.GetRequiredService<IUserHandler>().CreateAsync(
+                new UserCreateModel { UserName = userName, Password = "secret", ListAddRoleId = roleIds.ToList() }, AppId);
+            return ((ResponseObject<BaseUserModel>)response).Data.Id;
         }
 
         protected override void Dispose(bool disposing)
@@ -59,5 +75,9 @@ namespace Security.Tests
             Assert.True(status == HttpStatusCode.OK, $"{method} {url}: {status} {json}");
             return json["data"];
         }
+
+        public static async Task<Guid> Id(this Task<JToken> data) => (Guid)(await data)["id"];
+
+        public static IEnumerable<string> Values(this JToken list, string name) => list.Select(x => (string)x[name]).Order();
     }
 }

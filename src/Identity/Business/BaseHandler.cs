@@ -54,6 +54,53 @@ namespace GALREVAN.Identity.Business
                 return new ResponseError(Code.BadRequest, ex.InnerException?.Message ?? ex.Message);
             }
         }
+
+        /// <summary>Pairs the fixed end that owned selects with each id: adds the missing pairs and, to replace, removes the others.</summary>
+        protected async Task<Response> MapAsync<TMap>(Expression<Func<TMap, bool>> owned, Func<TMap, Guid> other,
+            IEnumerable<Guid> ids, Func<Guid, TMap> create, bool replace = false) where TMap : MapEntity
+        {
+            var rows = await _db.Set<TMap>().Where(owned).ToListAsync();
+            if (replace)
+            {
+                _db.RemoveRange(rows.Where(x => !ids.Contains(other(x))));
+            }
+
+            _db.AddRange(ids.Distinct().Where(id => rows.All(x => other(x) != id)).Select(create));
+            return await SaveAsync(new Response());
+        }
+
+        protected async Task<Response> UnmapAsync<TMap>(Expression<Func<TMap, bool>> named) where TMap : MapEntity
+        {
+            _db.RemoveRange(await _db.Set<TMap>().Where(named).ToListAsync());
+            return await SaveAsync(new Response());
+        }
+
+        protected Task<Response> MapUsersToRoleAsync(Guid roleId, IEnumerable<Guid> listUserId, Guid applicationId, bool replace)
+            => MapAsync<UserMapRole>(x => x.RoleId == roleId && x.ApplicationId == applicationId, x => x.UserId, listUserId,
+                id => new UserMapRole { RoleId = roleId, UserId = id, ApplicationId = applicationId }, replace);
+
+        protected Task<Response> MapRightsToRoleAsync(Guid roleId, IEnumerable<Guid> listRightId, Guid applicationId, bool replace)
+            => MapAsync<RightMapRole>(x => x.RoleId == roleId && x.ApplicationId == applicationId, x => x.RightId, listRightId,
+                id => new RightMapRole { RoleId = roleId, RightId = id, ApplicationId = applicationId }, replace);
+
+        protected static async Task<List<TModel>> ToModelsAsync<TEntity, TModel>(IQueryable<TEntity> rows)
+            => (await rows.ToListAsync()).AutoMap<List<TEntity>, List<TModel>>();
+
+        protected Task<List<BaseUserModel>> UsersOfRoleAsync(Guid roleId, Guid applicationId)
+            => ToModelsAsync<SystemUser, BaseUserModel>(_db.UserMapRoles
+                .Where(x => x.RoleId == roleId && x.ApplicationId == applicationId).Select(x => x.User));
+
+        protected Task<List<BaseRightModel>> RightsOfRoleAsync(Guid roleId, Guid applicationId)
+            => ToModelsAsync<SystemRight, BaseRightModel>(_db.RightMapRoles
+                .Where(x => x.RoleId == roleId && x.ApplicationId == applicationId).Select(x => x.Right));
+
+        protected Task<List<BaseRoleModel>> RolesOfRightAsync(Guid rightId, Guid applicationId)
+            => ToModelsAsync<SystemRole, BaseRoleModel>(_db.RightMapRoles
+                .Where(x => x.RightId == rightId && x.ApplicationId == applicationId).Select(x => x.Role));
+
+        protected Task<List<BaseUserModel>> UsersOfRightAsync(Guid rightId, Guid applicationId)
+            => ToModelsAsync<SystemUser, BaseUserModel>(_db.RightMapUsers
+                .Where(x => x.RightId == rightId && x.ApplicationId == applicationId).Select(x => x.User));
     }
 
     public abstract class BaseHandler<TEntity, TModel, TQuery> : BaseHandler, ICrudHandler<TQuery>

@@ -1,5 +1,6 @@
 namespace GALREVAN.Identity.DB
 {
+    using GALREVAN.Identity.DB.Entities;
     using Microsoft.EntityFrameworkCore;
 
     public class IdentityDataContext : DbContext
@@ -9,5 +10,11 @@ namespace GALREVAN.Identity.DB
         }
 
         public DbSet<SystemParameter> SystemParameters { get; set; }
+        public DbSet<SystemUser> Users { get; set; }
+        public DbSet<SystemRole> Roles { get; set; }
+        public DbSet<SystemRight> Rights { get; set; }
+        public DbSet<UserMapRole> UserMapRoles { get; set; }
+        public DbSet<RightMapRole> RightMapRoles { get; set; }
+        public DbSet<RightMapUser> RightMapUsers { get; set; }
     }
 }
