@@ -112,7 +112,7 @@ namespace GALREVAN.Identity.Business
         }
 
         /// <summary>The rows that the query selects.</summary>
-        protected abstract Expression<Func<TEntity, bool>> Filter(TQuery query);
+        protected virtual Expression<Func<TEntity, bool>> Filter(TQuery query) => x => true;
 
         protected Task<Response> CreateAsync(object model, Action<TEntity> set)
         {

@@ -16,5 +16,7 @@ namespace GALREVAN.Identity.DB
         public DbSet<UserMapRole> UserMapRoles { get; set; }
         public DbSet<RightMapRole> RightMapRoles { get; set; }
         public DbSet<RightMapUser> RightMapUsers { get; set; }
+        public DbSet<SystemNavigation> Navigations { get; set; }
+        public DbSet<NavigationMapRole> NavigationMapRoles { get; set; }
     }
 }

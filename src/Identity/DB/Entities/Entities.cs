@@ -56,4 +56,21 @@ namespace GALREVAN.Identity.DB.Entities
         public Guid UserId { get; set; }
         public SystemUser User { get; set; }
     }
+
+    public class SystemNavigation : BaseEntity
+    {
+        public Guid ApplicationId { get; set; }
+        public string Code { get; set; }
+        public string Url { get; set; }
+        public Guid? ParentId { get; set; }
+        public int Order { get; set; }
+    }
+
+    public class NavigationMapRole : MapEntity
+    {
+        public Guid NavigationId { get; set; }
+        public SystemNavigation Navigation { get; set; }
+        public Guid RoleId { get; set; }
+        public SystemRole Role { get; set; }
+    }
 }
