@@ -114,7 +114,7 @@ namespace GALREVAN.Identity.Business
         /// <summary>The rows that the query selects.</summary>
         protected virtual Expression<Func<TEntity, bool>> Filter(TQuery query) => x => true;
 
-        protected Task<Response> CreateAsync(object model, Action<TEntity> set)
+        protected Task<Response> CreateEntityAsync(object model, Action<TEntity> set)
         {
             var entity = model.AutoMap<object, TEntity>();
             set(entity);
@@ -122,7 +122,7 @@ namespace GALREVAN.Identity.Business
             return SaveAsync(new ResponseObject<TModel>(entity.AutoMap<TEntity, TModel>()));
         }
 
-        protected async Task<Response> UpdateAsync(Guid id, object model)
+        protected async Task<Response> UpdateEntityAsync(Guid id, object model)
         {
             var entity = await _db.Set<TEntity>().FindAsync(id);
             if (entity == null)

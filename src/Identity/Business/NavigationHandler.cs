@@ -35,12 +35,12 @@ namespace GALREVAN.Identity.Business
             => GetTreeAsync(_db.Navigations.Where(x => x.ApplicationId == applicationId), isGetRoles);
 
         public Task<Response> CreateAsync(NavigationCreateModel model, Guid applicationId, Guid userId)
-            => CreateAsync(model, x => x.ApplicationId = applicationId);
+            => CreateEntityAsync(model, x => x.ApplicationId = applicationId);
 
         public Task<Response> GetAsync(Guid applicationId, Guid id) => FindAsync(id);
 
         public Task<Response> UpdateAsync(Guid id, NavigationUpdateModel model, Guid applicationId, Guid userId)
-            => UpdateAsync(id, model);
+            => UpdateEntityAsync(id, model);
 
         public async Task<Response> UpdateRoleInNavigations(Guid id, IList<Guid> listRoleId)
         {

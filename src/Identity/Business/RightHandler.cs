@@ -23,10 +23,10 @@ namespace GALREVAN.Identity.Business
         }
 
         public Task<Response> CreateAsync(RightCreateModel model, Guid? applicationId, Guid userId)
-            => CreateAsync(model, x => x.ApplicationId = applicationId);
+            => CreateEntityAsync(model, x => x.ApplicationId = applicationId);
 
         public Task<Response> UpdateAsync(Guid id, RightUpdateModel model, Guid? applicationId, Guid userId)
-            => UpdateAsync(id, model);
+            => UpdateEntityAsync(id, model);
 
         public async Task<Response> GetDetail(Guid id, Guid applicationId)
         {

@@ -20,10 +20,10 @@ namespace GALREVAN.Identity.Business
         }
 
         public Task<Response> CreateAsync(RoleCreateModel model, Guid applicationId, Guid userId)
-            => CreateAsync(model, x => x.ApplicationId = applicationId);
+            => CreateEntityAsync(model, x => x.ApplicationId = applicationId);
 
         public Task<Response> UpdateAsync(Guid id, RoleUpdateModel model, Guid applicationId, Guid userId)
-            => UpdateAsync(id, model);
+            => UpdateEntityAsync(id, model);
 
         protected override Expression<Func<SystemRole, bool>> Filter(RoleQueryModel query)
             => x => query.ApplicationId == null || x.ApplicationId == query.ApplicationId;

@@ -22,10 +22,10 @@ namespace GALREVAN.Identity.Business
         }
 
         public Task<Response> CreateAsync(ParameterCreateModel model, Guid applicationId, Guid userId)
-            => CreateAsync(model, x => x.ApplicationId = applicationId);
+            => CreateEntityAsync(model, x => x.ApplicationId = applicationId);
 
         public Task<Response> UpdateAsync(Guid id, ParameterUpdateModel model, Guid applicationId, Guid userId)
-            => UpdateAsync(id, model);
+            => UpdateEntityAsync(id, model);
 
         public Task<SystemParameter> FindByCodeAsync(Guid applicationId, string code)
             => _db.SystemParameters.FirstOrDefaultAsync(x => x.ApplicationId == applicationId && x.Name == code);

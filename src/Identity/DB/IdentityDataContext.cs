@@ -9,6 +9,7 @@ namespace GALREVAN.Identity.DB
         {
         }
 
+        public DbSet<SystemApplication> Applications { get; set; }
         public DbSet<SystemParameter> SystemParameters { get; set; }
         public DbSet<SystemUser> Users { get; set; }
         public DbSet<SystemRole> Roles { get; set; }
@@ -18,5 +19,6 @@ namespace GALREVAN.Identity.DB
         public DbSet<RightMapUser> RightMapUsers { get; set; }
         public DbSet<SystemNavigation> Navigations { get; set; }
         public DbSet<NavigationMapRole> NavigationMapRoles { get; set; }
+        public DbSet<UserManageApp> UserManageApps { get; set; }
     }
 }

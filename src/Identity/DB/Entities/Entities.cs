@@ -2,6 +2,13 @@ namespace GALREVAN.Identity.DB.Entities
 {
     using System;
 
+    public class SystemApplication : BaseEntity
+    {
+        public string Code { get; set; }
+        public string Description { get; set; }
+        public Guid? ParentId { get; set; }
+    }
+
     public class SystemUser : BaseEntity
     {
         public Guid ApplicationId { get; set; }
@@ -72,5 +79,13 @@ namespace GALREVAN.Identity.DB.Entities
         public SystemNavigation Navigation { get; set; }
         public Guid RoleId { get; set; }
         public SystemRole Role { get; set; }
+    }
+
+    /// <summary>An application that a user manages, set in the context of another application.</summary>
+    public class UserManageApp : MapEntity
+    {
+        public Guid UserId { get; set; }
+        public Guid ManagedApplicationId { get; set; }
+        public SystemApplication ManagedApplication { get; set; }
     }
 }
