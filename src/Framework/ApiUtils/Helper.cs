@@ -34,7 +34,6 @@ namespace GALREVAN.Framework.ApiUtils
     }
 
     /// <summary>Lets the request through only when its token carries the code as a "permission" claim.</summary>
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method, AllowMultiple = true)]
     public class PermissionJWTAttribute : Attribute, IAuthorizationFilter
     {
         private readonly int _code;
