@@ -21,7 +21,7 @@ namespace GALREVAN.Identity.Business
         public string Sort { get; set; }
     }
 
-    /// <summary>Delete, find, page and list: what every entity's handler offers.</summary>
+    /// <summary>Delete, find, page and list, as the handlers of entities with a query model offer them.</summary>
     public interface ICrudHandler<TQuery>
     {
         Task<Response> DeleteAsync(Guid id);
