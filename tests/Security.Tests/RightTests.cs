@@ -34,6 +34,7 @@ namespace Security.Tests
             Assert.Equal(new[] { "A" }, page["content"].Values("code"));
             Assert.Equal(4, (await client.Data("GET", "v1/rights/all")).Count());
             Assert.Equal(3, (await client.Data("GET", $"v1/rights/all?filter={{\"applicationId\":\"{api.AppId}\"}}")).Count());
+            Assert.Equal(3, (await client.Data("GET", $"v1/rights/all?applicationId={api.AppId}")).Count());
             var tree = await client.Data("GET", "v1/rights/all-tree");
             Assert.Equal(new[] { "G1", "G2" }, tree.Values("groupCode"));
             Assert.Equal(new[] { "A", "B" }, tree.First(x => (string)x["groupCode"] == "G1")["rights"].Values("code"));

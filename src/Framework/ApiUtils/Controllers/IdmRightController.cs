@@ -109,7 +109,7 @@ namespace GALREVAN.Framework.ApiUtils.Controllers
 			[FromQuery] int page = 1,
 			[FromQuery] int size = 20,
 			[FromQuery] string filter = "{}",
-			[FromQuery] string sort = "")
+			[FromQuery] string sort = null)
 		{
 			var res = await ExecuteFunction(async (u, appId) =>
 			{
@@ -140,6 +140,11 @@ namespace GALREVAN.Framework.ApiUtils.Controllers
 			var appId = await GetApplicationId();
 
 			var filterModel = JsonConvert.DeserializeObject<RightQueryModel>(filter);
+			if (appId != Common.Constants.AppConstants.RootAppId)
+			{
+				filterModel.ApplicationId = filterModel.ApplicationId ?? appId;
+			}
+
 			var data = await _rightHandler.GetAllAsync(filterModel);
 
 			return Helper.TransformData(data);

@@ -142,7 +142,7 @@ namespace GALREVAN.Framework.ApiUtils.Controllers
         [HttpGet]
         [PermissionJWT(PermissionCode.Role_View)]
         [ProducesResponseType(typeof(ResponsePagination<RoleModel>), StatusCodes.Status200OK)]
-        public async Task<IActionResult> GetFilterAsync([FromQuery] int page = 1, [FromQuery] int size = 20, [FromQuery] string filter = "{}", [FromQuery] string sort = "")
+        public async Task<IActionResult> GetFilterAsync([FromQuery] int page = 1, [FromQuery] int size = 20, [FromQuery] string filter = "{}", [FromQuery] string sort = null)
         {
             return await base.ExecuteFunction<Response>(async (u, appId) =>
             {
