@@ -8,7 +8,7 @@ namespace GALREVAN.Identity.Business
     using GALREVAN.Identity.DB;
     using GALREVAN.Identity.DB.Entities;
 
-    public interface INavigationHanlder
+    public interface INavigationHandler
     {
         /// <summary>The tree of the navigations mapped to a role that the user holds in the application.</summary>
         Task<Response> GetByUserIdAsync(Guid userId, Guid applicationId);
@@ -21,7 +21,7 @@ namespace GALREVAN.Identity.Business
         Task<Response> UpdateRoleInNavigations(Guid id, IList<Guid> listRoleId);
     }
 
-    public class NavigationHandler : BaseHandler<SystemNavigation, NavigationModel, BaseQueryModel>, INavigationHanlder
+    public class NavigationHandler : BaseHandler<SystemNavigation, NavigationModel, BaseQueryModel>, INavigationHandler
     {
         public NavigationHandler(IdentityDataContext db) : base(db)
         {

@@ -20,17 +20,17 @@ namespace GALREVAN.UserRolesManagement.Apis.Controllers
     [Route("v{api-version:apiVersion}/navigations")]
     public class NavigationController : ApiControllerBase
     {
-        private readonly INavigationHanlder _navigationHanlder;
+        private readonly INavigationHandler _navigationHandler;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="NavigationController" /> class.
         /// </summary>
-        /// <param name="navigationHanlder">Navigation Manager.</param>
+        /// <param name="navigationHandler">Navigation Manager.</param>
         /// <param name="logger">Logger</param>
-        public NavigationController(INavigationHanlder navigationHanlder, ILogger<NavigationController> logger)
+        public NavigationController(INavigationHandler navigationHandler, ILogger<NavigationController> logger)
             : base(logger)
         {
-            _navigationHanlder = navigationHanlder;
+            _navigationHandler = navigationHandler;
         }
 
         /// <summary>
@@ -46,7 +46,7 @@ namespace GALREVAN.UserRolesManagement.Apis.Controllers
         {
             var user = await Helper.GetRequestInfo(Request);
             var appId = user.ApplicationId;
-            var res = await _navigationHanlder.GetByUserIdAsync(userId, appId);
+            var res = await _navigationHandler.GetByUserIdAsync(userId, appId);
             return Helper.TransformData(res);
         }
 
@@ -62,7 +62,7 @@ namespace GALREVAN.UserRolesManagement.Apis.Controllers
         {
             return await ExecuteFunction(
                 async (user, appId) =>
-                await _navigationHanlder.GetTreeAsync(appId ?? user.ApplicationId, isGetRoles));
+                await _navigationHandler.GetTreeAsync(appId ?? user.ApplicationId, isGetRoles));
         }
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace GALREVAN.UserRolesManagement.Apis.Controllers
             var user = await Helper.GetRequestInfo(Request);
             var userId = user.UserId;
             var appId = user.ApplicationId;
-            var res = await _navigationHanlder.CreateAsync(request, appId, userId);
+            var res = await _navigationHandler.CreateAsync(request, appId, userId);
             return Helper.TransformData(res);
         }
 
@@ -94,7 +94,7 @@ namespace GALREVAN.UserRolesManagement.Apis.Controllers
         {
             return await ExecuteFunction(
                 async (user, appId) =>
-                await _navigationHanlder.GetAsync(appId ?? user.ApplicationId, id));
+                await _navigationHandler.GetAsync(appId ?? user.ApplicationId, id));
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace GALREVAN.UserRolesManagement.Apis.Controllers
             var user = await Helper.GetRequestInfo(Request);
             var userId = user.UserId;
             var appId = user.ApplicationId;
-            var response = await _navigationHanlder.UpdateAsync(id, request, appId, userId);
+            var response = await _navigationHandler.UpdateAsync(id, request, appId, userId);
             return Helper.TransformData(response);
         }
 
@@ -124,7 +124,7 @@ namespace GALREVAN.UserRolesManagement.Apis.Controllers
         [ProducesResponseType(typeof(ResponseDelete), StatusCodes.Status200OK)]
         public async Task<IActionResult> DeleteAsync(Guid id)
         {
-            var response = await _navigationHanlder.DeleteAsync(id);
+            var response = await _navigationHandler.DeleteAsync(id);
             return Helper.TransformData(response);
         }
 
@@ -140,7 +140,7 @@ namespace GALREVAN.UserRolesManagement.Apis.Controllers
         [ProducesResponseType(typeof(ResponseUpdate), StatusCodes.Status200OK)]
         public async Task<IActionResult> UpdateRoleInNavigations(Guid id, [FromBody] IList<Guid> listRoleId)
         {
-            var response = await _navigationHanlder.UpdateRoleInNavigations(id, listRoleId);
+            var response = await _navigationHandler.UpdateRoleInNavigations(id, listRoleId);
             return Helper.TransformData(response);
         }
     }
