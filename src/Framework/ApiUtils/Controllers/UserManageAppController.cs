@@ -30,7 +30,7 @@ namespace GALREVAN.Framework.ApiUtils.Controllers
         /// </summary>
         [HttpGet]
         [Route("{userId}")]
-        [ProducesResponseType(typeof(ResponseList<SystemApplication>), 200)]        
+        [ProducesResponseType(typeof(ResponseList<SystemApplication>), StatusCodes.Status200OK)]        
         public async Task<IActionResult> GetByIdAsync(Guid userId)
         {
             var result = await ExecuteFunction(async (RequestUser u, Guid? appId) =>
@@ -49,7 +49,7 @@ namespace GALREVAN.Framework.ApiUtils.Controllers
         /// </summary>
         [HttpPut]
         [Route("{userId}")]
-        [ProducesResponseType(typeof(ResponseList<SystemApplication>), 200)]        
+        [ProducesResponseType(typeof(ResponseList<SystemApplication>), StatusCodes.Status200OK)]        
         public async Task<IActionResult> AddApplicationToUserAsync(Guid userId, [FromBody]List<Guid> listApplicationIds)
         {
             var result = await ExecuteFunction(async (RequestUser u, Guid? appId) =>
@@ -67,7 +67,7 @@ namespace GALREVAN.Framework.ApiUtils.Controllers
         /// </summary>
         [HttpDelete]
         [Route("{userId}")]
-        [ProducesResponseType(typeof(ResponseObject<List<Guid>>), 200)]        
+        [ProducesResponseType(typeof(ResponseObject<List<Guid>>), StatusCodes.Status200OK)]        
         public async Task<IActionResult> RemoveAllApplicationsFromUserAsync(Guid userId)
         {
             var result = await ExecuteFunction(async (RequestUser u, Guid? appId) =>

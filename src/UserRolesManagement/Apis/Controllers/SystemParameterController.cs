@@ -26,7 +26,7 @@ namespace GALREVAN.UserRolesManagement.Apis.Controllers
         #region Create
         [Authorize]
         [HttpPost]
-        [ProducesResponseType(typeof(ResponseObject<ParameterModel>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<ParameterModel>), StatusCodes.Status200OK)]
         public async Task<IActionResult> CreateAsync([FromBody] ParameterCreateModel model)
             => await ExecuteFunction(async (user, appId) =>
             {
@@ -40,7 +40,7 @@ namespace GALREVAN.UserRolesManagement.Apis.Controllers
         [Authorize]
         [HttpPost("add")]
         [Obsolete]
-        [ProducesResponseType(typeof(ResponseObject<ParameterModel>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<ParameterModel>), StatusCodes.Status200OK)]
         public async Task<IActionResult> CreateAsync2([FromBody] ParameterCreateModel model)
             => await ExecuteFunction(async (user, appId) =>
             {
@@ -55,7 +55,7 @@ namespace GALREVAN.UserRolesManagement.Apis.Controllers
         #region Edit
         [Authorize]
         [HttpPut]
-        [ProducesResponseType(typeof(ResponseUpdate), 200)]
+        [ProducesResponseType(typeof(ResponseUpdate), StatusCodes.Status200OK)]
         public async Task<IActionResult> UpdateAsync([FromQuery] Guid id, [FromBody] ParameterUpdateModel model)
             => await ExecuteFunction(async (user, appId) =>
             {
@@ -69,7 +69,7 @@ namespace GALREVAN.UserRolesManagement.Apis.Controllers
         [Authorize]
         [HttpPut("update")]
         [Obsolete]
-        [ProducesResponseType(typeof(ResponseUpdate), 200)]
+        [ProducesResponseType(typeof(ResponseUpdate), StatusCodes.Status200OK)]
         public async Task<IActionResult> UpdateAsync2([FromQuery] Guid id, [FromBody] ParameterUpdateModel model)
             => await ExecuteFunction(async (user, appId) =>
             {
@@ -84,7 +84,7 @@ namespace GALREVAN.UserRolesManagement.Apis.Controllers
         #region Delete
         [Authorize]
         [HttpDelete]
-        [ProducesResponseType(typeof(ResponseDelete), 200)]
+        [ProducesResponseType(typeof(ResponseDelete), StatusCodes.Status200OK)]
         public async Task<IActionResult> DeleteAsync([FromQuery] Guid id)
             => await ExecuteFunction(async (user, appId) =>
             {
@@ -100,7 +100,7 @@ namespace GALREVAN.UserRolesManagement.Apis.Controllers
         [Authorize]
         [HttpDelete("delete")]
         [Obsolete]
-        [ProducesResponseType(typeof(ResponseDelete), 200)]
+        [ProducesResponseType(typeof(ResponseDelete), StatusCodes.Status200OK)]
         public async Task<IActionResult> DeleteAsync2([FromQuery] Guid id)
             => await ExecuteFunction(async (user, appId) =>
             {
@@ -113,7 +113,7 @@ namespace GALREVAN.UserRolesManagement.Apis.Controllers
 
         [Authorize]
         [HttpDelete("delete-many")]
-        [ProducesResponseType(typeof(ResponseDeleteMulti), 200)]
+        [ProducesResponseType(typeof(ResponseDeleteMulti), StatusCodes.Status200OK)]
         public async Task<IActionResult> DeleteRangeAsync([FromQuery] List<Guid> listIds)
             => await ExecuteFunction(async (user, appId) =>
             {
@@ -126,7 +126,7 @@ namespace GALREVAN.UserRolesManagement.Apis.Controllers
         #region Get
         [Authorize]
         [HttpGet("get-by-id")]
-        [ProducesResponseType(typeof(ResponseObject<ParameterModel>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<ParameterModel>), StatusCodes.Status200OK)]
         public async Task<IActionResult> GetByIdAsync(Guid id)
         => await ExecuteFunction(async (user, appId) =>
         {
@@ -137,7 +137,7 @@ namespace GALREVAN.UserRolesManagement.Apis.Controllers
 
         [Authorize]
         [HttpGet("{parameterCode}")]
-        [ProducesResponseType(typeof(ResponseObject<ParameterModel>), 200)]
+        [ProducesResponseType(typeof(ResponseObject<ParameterModel>), StatusCodes.Status200OK)]
         public async Task<IActionResult> GetByIdAsync([FromRoute] string parameterCode)
         => await ExecuteFunction(async (user, appId) =>
         {
@@ -147,7 +147,7 @@ namespace GALREVAN.UserRolesManagement.Apis.Controllers
         #endregion
         [Authorize]
         [HttpGet("filter")]
-        [ProducesResponseType(typeof(ResponsePagination<ParameterModel>), 200)]
+        [ProducesResponseType(typeof(ResponsePagination<ParameterModel>), StatusCodes.Status200OK)]
         public async Task<IActionResult> GetFilterAsync([FromQuery] int page = 1, 
             [FromQuery] int size = 20, 
             [FromQuery] string filter = "{}", 
@@ -168,7 +168,7 @@ namespace GALREVAN.UserRolesManagement.Apis.Controllers
 
         [Authorize]
         [HttpGet("all")]
-        [ProducesResponseType(typeof(ResponseList<ParameterModel>), 200)]
+        [ProducesResponseType(typeof(ResponseList<ParameterModel>), StatusCodes.Status200OK)]
         public async Task<IActionResult> GetAllAsync([FromQuery] string filter = "{}")
             => await ExecuteFunction(async (user, appId) =>
             {
