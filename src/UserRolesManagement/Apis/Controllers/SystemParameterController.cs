@@ -88,8 +88,6 @@ namespace GALREVAN.UserRolesManagement.Apis.Controllers
         public async Task<IActionResult> DeleteAsync([FromQuery] Guid id)
             => await ExecuteFunction(async (user, appId) =>
             {
-                var userId = user.UserId;
-                var applicationId = appId ?? user.ApplicationId;
                 var rs = await _parameterHandler.DeleteAsync(id);
 
                 return rs;
@@ -104,8 +102,6 @@ namespace GALREVAN.UserRolesManagement.Apis.Controllers
         public async Task<IActionResult> DeleteAsync2([FromQuery] Guid id)
             => await ExecuteFunction(async (user, appId) =>
             {
-                var userId = user.UserId;
-                var applicationId = appId ?? user.ApplicationId;
                 var rs = await _parameterHandler.DeleteAsync(id);
 
                 return rs;
