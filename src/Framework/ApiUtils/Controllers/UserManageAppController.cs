@@ -38,10 +38,10 @@ namespace GALREVAN.Framework.ApiUtils.Controllers
                 var pApplicationId = appId ?? u.ApplicationId;
                 var requestUser = RequestUserUtils.CreateRequestUser(pApplicationId, userId);
                 var r = await _userManageAppService.GetApplicationByUserAsync(pApplicationId, requestUser);
-                return (r.ToList());
+                return r.ToList();
             });
 
-            return (result);
+            return result;
         }
         
         /// <summary>
@@ -56,10 +56,10 @@ namespace GALREVAN.Framework.ApiUtils.Controllers
             {
                 await _userManageAppService.RemoveAllApplicationsFromUserAsync(appId ?? u.ApplicationId, userId);
                 var r = await _userManageAppService.AddApplicationsToUserAsync(appId ?? u.ApplicationId, userId, listApplicationIds);
-                return (r.ToList());
+                return r.ToList();
             });
 
-            return (result);
+            return result;
         }
 
         /// <summary>
@@ -73,10 +73,10 @@ namespace GALREVAN.Framework.ApiUtils.Controllers
             var result = await ExecuteFunction(async (RequestUser u, Guid? appId) =>
             {
                 var r = await _userManageAppService.RemoveAllApplicationsFromUserAsync(appId ?? u.ApplicationId, userId);
-                return (r.ToList());
+                return r.ToList();
             });
 
-            return (result);
+            return result;
         }
 
     }
